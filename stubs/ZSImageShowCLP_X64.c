@@ -164,9 +164,14 @@ int ZSImageCL_restore(Display *d)
     return 0;
 }
 
+static Polygon *polygon(Display *d, int serial)
+{
+    return serial >= 0 && serial < d->polygon_num ? &d->polygons[serial] : NULL;
+}
+
 static Polygon *open_polygon(Display *d)
 {
-    Polygon *last = d->polygon_num ? &d->polygons[d->polygon_num - 1] : NULL;
+    Polygon *last = polygon(d, d->polygon_num - 1);
     return last && !last->closed ? last : NULL;
 }
 
@@ -225,17 +230,19 @@ int ZSImageCL_stop_move_polygon_point(Display *d)
 
 int ZSImageCL_set_polygon_style(Display *d, int serial, int flag)
 {
-    if (serial < 0 || serial >= d->polygon_num)
+    Polygon *p = polygon(d, serial);
+    if (!p)
         return -1;
-    d->polygons[serial].style = flag;
+    p->style = flag;
     return 0;
 }
 
 int ZSImageCL_get_polygon_style(Display *d, int serial, int *flag)
 {
-    if (serial < 0 || serial >= d->polygon_num)
+    Polygon *p = polygon(d, serial);
+    if (!p)
         return -1;
-    *flag = d->polygons[serial].style;
+    *flag = p->style;
     return 0;
 }
 
@@ -253,9 +260,9 @@ int ZSImageCL_get_polygon_num(Display *d, int *polygonnum)
 
 int ZSImageCL_get_polygon_data(Display *d, int serial, int *polygonflag, int *poinnum, float *px, float *py)
 {
-    if (serial < 0 || serial >= d->polygon_num)
+    Polygon *p = polygon(d, serial);
+    if (!p)
         return -1;
-    Polygon *p = &d->polygons[serial];
     *polygonflag = p->closed;
     *poinnum = p->num;
     memcpy(px, p->x, p->num * sizeof(float));
